@@ -32,7 +32,6 @@ check "pointer file" 'started "$T/i/App-2"'
 lay '' ''; run
 check "no pointer file" 'started "$T/i"'
 I="$P/Default/Calleto Profile.ico"
-lay '' ''; run
 check "no icon before the profile" '[ -d "$P/Default" ] && [ ! -e "$I" ]'
 echo old > "$I"; run
 check "icon refreshed" 'cmp -s "$I" "$T/i/Calleto Browser.ico"'
