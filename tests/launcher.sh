@@ -37,7 +37,7 @@ echo old > "$I"; run
 check "icon refreshed" 'cmp -s "$I" "$T/i/Calleto Browser.ico"'
 lay Other Other; refused "pointer without App-"
 lay App-2/../App-2 App-2; refused "pointer with a directory part"
-lay App-3 ''; refused "missing installation"
+lay App-3 ''; mkdir "$T/i/App-3"; refused "missing installation"
 
 rm -rf "$T"
 echo "$pass passed, $fail failed"
